@@ -70,11 +70,11 @@ namespace VP {
 		private static extern void vp_query_cell(IntPtr instance, int x, int z);
 		
 		[DllImport("vpsdk", CallingConvention=CallingConvention.Cdecl)]
-		private static extern Instance vp_object_add(IntPtr instance);
+		private static extern int vp_object_add(IntPtr instance);
 		[DllImport("vpsdk", CallingConvention=CallingConvention.Cdecl)]
-		private static extern Instance vp_object_change(IntPtr instance);
+		private static extern int vp_object_change(IntPtr instance);
 		[DllImport("vpsdk", CallingConvention=CallingConvention.Cdecl)]
-		private static extern Instance vp_object_delete(IntPtr instance);
+		private static extern int vp_object_delete(IntPtr instance);
 
 		/// <summary>
 		/// Order matters here. The handle must exist and be in the table before any handler is
@@ -236,7 +236,7 @@ namespace VP {
 			SetFloat(FloatAttribute.VP_OBJECT_YAW,obj.Yaw);
 			SetFloat(FloatAttribute.VP_OBJECT_PITCH,obj.Pitch);
 			SetFloat(FloatAttribute.VP_OBJECT_ROLL,obj.Roll);
-			Instance data=vp_object_add(instance);
+			vp_object_add(instance);
 		}
 		
 		/// <summary>
@@ -255,7 +255,7 @@ namespace VP {
 			SetFloat(FloatAttribute.VP_OBJECT_YAW,obj.Yaw);
 			SetFloat(FloatAttribute.VP_OBJECT_PITCH,obj.Pitch);
 			SetFloat(FloatAttribute.VP_OBJECT_ROLL,obj.Roll);
-			Instance data=vp_object_change(instance);
+			vp_object_change(instance);
 		}
 		
 		/// <summary>
@@ -263,7 +263,7 @@ namespace VP {
 		/// </summary>
 		public void ObjectDelete(int ID) {
 			SetInt(IntAttribute.VP_OBJECT_ID,ID);
-			Instance data=vp_object_delete(instance);
+			vp_object_delete(instance);
 		}
 
 		/// <summary>

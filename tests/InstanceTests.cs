@@ -56,6 +56,28 @@ public class InstanceTests {
 	}
 
 	[Fact]
+	public void AddedObjectIsFoundInItsCellAndChanged() {
+		Instance builder = Join("objects", "builder");
+		builder.ObjectAdd(new ObjectData(0, "chair", "a chair", "red", 1.5f, 0f, 2.5f, 90f, 0f, 0f, new byte[0], 0, 0));
+		builder.ObjectAdd(new ObjectData(0, "table", "a table", "", 11f, 0f, 2.5f, 0f, 0f, 0f, new byte[0], 0, 0));
+		Instance finder = Join("objects", "finder");
+		List<ObjectData> found = new List<ObjectData>();
+		ObjectData changed = null;
+		finder.EventObject += (sender, obj) => found.Add(obj);
+		finder.EventObjectChange += (sender, obj) => changed = obj;
+		finder.QueryCell(0, 0);
+		finder.Wait(0);
+		ObjectData chair = Assert.Single(found);
+		Assert.Equal(("chair", "a chair", "red", 1.5f, 2.5f, 90f), (chair.Model, chair.Description, chair.Action, chair.X, chair.Z, chair.Yaw));
+		Assert.NotEqual(0, chair.ID);
+		chair.Model = "stool";
+		chair.X = 3f;
+		finder.ObjectChange(chair);
+		finder.Wait(0);
+		Assert.Equal((chair.ID, "stool", 3f), (changed.ID, changed.Model, changed.X));
+	}
+
+	[Fact]
 	public void EventWithoutSubscriberIsSkipped() {
 		Instance bot = Join("quiet", "quiet");
 		bot.Say("nobody listens");

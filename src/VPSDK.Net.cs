@@ -102,6 +102,8 @@ namespace VP {
 			vp_event_set(instance, (int)events.VP_EVENT_OBJECT, object_delegate);
 			object_change_delegate = new VPNativeDelegate(event_object_change);
 			vp_event_set(instance, (int)events.VP_EVENT_OBJECT_CHANGE, object_change_delegate);
+			object_delete_delegate = new VPNativeDelegate(event_object_delete);
+			vp_event_set(instance, (int)events.VP_EVENT_OBJECT_DELETE, object_delete_delegate);
 		}
 
 		public event EventChatDelegate EventChat;
@@ -423,6 +425,12 @@ namespace VP {
 						vp_int(instance, (int)IntAttribute.VP_OBJECT_TIME)
 						)
 					);
+		}
+
+		private static void event_object_delete(IntPtr instance) {
+			Instance sdk = GetSdk(instance);
+			if (sdk.EventObjectDelete != null)
+				sdk.EventObjectDelete(sdk, vp_int(instance, (int)IntAttribute.VP_OBJECT_ID));
 		}
 	}
 	

@@ -78,6 +78,26 @@ public class InstanceTests {
 	}
 
 	[Fact]
+	public void DeletedObjectIsReportedAndGone() {
+		Instance builder = Join("deletes", "builder");
+		builder.ObjectAdd(new ObjectData(0, "chair", "a chair", "red", 1f, 0f, 1f, 0f, 0f, 0f, new byte[0], 0, 0));
+		builder.Wait(0);
+		List<ObjectData> found = new List<ObjectData>();
+		object deleted = null;
+		builder.EventObject += (sender, obj) => found.Add(obj);
+		builder.EventObjectDelete += (sender, id) => deleted = id;
+		builder.QueryCell(0, 0);
+		builder.Wait(0);
+		int chair = Assert.Single(found).ID;
+		found.Clear();
+		builder.ObjectDelete(chair);
+		builder.QueryCell(0, 0);
+		builder.Wait(0);
+		Assert.Equal(chair, deleted);
+		Assert.Empty(found);
+	}
+
+	[Fact]
 	public void EventWithoutSubscriberIsSkipped() {
 		Instance bot = Join("quiet", "quiet");
 		bot.Say("nobody listens");

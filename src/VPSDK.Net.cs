@@ -227,7 +227,7 @@ namespace VP {
 		/// new objects built with the constructor that sets ID to 0. The Data, UserID and Time
 		/// fields are not sent either.
 		/// </summary>
-		public void ObjectAdd(ObjectData obj) {
+		public int ObjectAdd(ObjectData obj) {
 			SetString(StringAttribute.VP_OBJECT_MODEL,obj.Model);
 			SetString(StringAttribute.VP_OBJECT_DESCRIPTION,obj.Description);
 			SetString(StringAttribute.VP_OBJECT_ACTION,obj.Action);
@@ -238,14 +238,14 @@ namespace VP {
 			SetFloat(FloatAttribute.VP_OBJECT_YAW,obj.Yaw);
 			SetFloat(FloatAttribute.VP_OBJECT_PITCH,obj.Pitch);
 			SetFloat(FloatAttribute.VP_OBJECT_ROLL,obj.Roll);
-			vp_object_add(instance);
+			return vp_object_add(instance);
 		}
 		
 		/// <summary>
 		/// Same sequence as ObjectAdd, except VP_OBJECT_ID is set first so the change applies to
 		/// the object with that ID.
 		/// </summary>
-		public void ObjectChange(ObjectData obj) {
+		public int ObjectChange(ObjectData obj) {
 			SetInt(IntAttribute.VP_OBJECT_ID,obj.ID);
 			SetString(StringAttribute.VP_OBJECT_MODEL,obj.Model);
 			SetString(StringAttribute.VP_OBJECT_DESCRIPTION,obj.Description);
@@ -257,15 +257,15 @@ namespace VP {
 			SetFloat(FloatAttribute.VP_OBJECT_YAW,obj.Yaw);
 			SetFloat(FloatAttribute.VP_OBJECT_PITCH,obj.Pitch);
 			SetFloat(FloatAttribute.VP_OBJECT_ROLL,obj.Roll);
-			vp_object_change(instance);
+			return vp_object_change(instance);
 		}
 		
 		/// <summary>
 		/// Only the ID attribute is set before the delete call.
 		/// </summary>
-		public void ObjectDelete(int ID) {
+		public int ObjectDelete(int ID) {
 			SetInt(IntAttribute.VP_OBJECT_ID,ID);
-			vp_object_delete(instance);
+			return vp_object_delete(instance);
 		}
 
 		/// <summary>
@@ -517,8 +517,9 @@ namespace VP {
 	};
 
 	/// <summary>
-	/// The explicit values are the native result codes. Connect, Login, Enter, Say, State_Change
-	/// and Wait return raw ints, which can be cast to this enum for comparison.
+	/// The explicit values are the native result codes. Connect, Login, Enter, Say, ObjectAdd,
+	/// ObjectChange, ObjectDelete, State_Change and Wait return raw ints, which can be cast to this
+	/// enum for comparison.
 	/// </summary>
 	public enum ReasonCode {	
 		Success=0,

@@ -161,8 +161,7 @@ namespace VP {
 		/// returns null for a zero pointer. The copy outlives the native buffer.
 		/// </summary>
 		private string GetString(StringAttribute name) {
-			IntPtr ptr = vp_string(instance,(int)name);
-			return Marshal.PtrToStringAnsi(ptr);
+			return Marshal.PtrToStringAnsi(vp_string(instance,(int)name));
 		}
 		
 		private float GetFloat(FloatAttribute name) {

@@ -28,7 +28,7 @@ namespace VP {
 		private VPNativeCallbackDelegate object_change_callback_delegate;
 		private VPNativeCallbackDelegate object_delete_callback_delegate;
 
-		// Declaration of native DDL interface methods
+		// Declaration of native DLL interface methods
 		[DllImport("vpsdk", CallingConvention=CallingConvention.Cdecl)]
 		private static extern int vp_init(int version);
 		[DllImport("vpsdk", CallingConvention=CallingConvention.Cdecl)]
